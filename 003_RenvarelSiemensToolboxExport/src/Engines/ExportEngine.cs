@@ -1,0 +1,106 @@
+using Renvarel.Siemens.Common.Export;
+using Renvarel.SiemensToolbox.Base.Interfaces;
+using Renvarel.SiemensToolbox.Export.Base;
+
+namespace Renvarel.SiemensToolbox.Export.Engines
+{
+    public class AlarmworxExportEngine : ExportEngineBase
+    {
+        public AlarmworxExportEngine(IProjectManager projectManager, IErrorHandler errorHandler) : base(projectManager, errorHandler)
+        {
+        }
+
+        public override void Export(string path)
+        {
+            ExportInternal(path);
+        }
+
+        private void ExportInternal(string path)
+        {
+            try
+            {
+                // The project manager is cast with "as", so a manager that is not a PortalPlc
+                // passes null here rather than throwing.
+                AlarmWorxConfiguration.Create(ProjectManager.DataBlocks, path, ProjectManager.OpcServerPath, ProjectManager as Renvarel.Siemens.Portal.Plc.PortalPlc);
+            }
+            catch (Renvarel.Siemens.Common.Base.SiemensException e)
+            {
+                ErrorHandler.DisplayError(e, null);
+            }
+        }
+    }
+
+    public class KepwareExportEngine : ExportEngineBase
+    {
+        public KepwareExportEngine(IProjectManager projectManager, IErrorHandler errorHandler) : base(projectManager, errorHandler)
+        {
+        }
+
+        public override void Export(string path)
+        {
+            ExportInternal(path);
+        }
+
+        /// <summary>
+        /// Sixteen column names, kept in this order as one header row.
+        /// </summary>
+        private System.Collections.Generic.IEnumerable<string> ColumnHeaders = new System.Collections.Generic.List<string>
+        {
+            "Tag Name",
+            "Address",
+            "Data Type",
+            "Respect Data Type",
+            "Client Access",
+            "Scan Rate",
+            "Scaling",
+            "Raw Low",
+            "Raw High",
+            "Scaled Low",
+            "Scaled High",
+            "Scaled Data Type",
+            "Clamp Low",
+            "Clamp High",
+            "Eng Units",
+            "Description"
+        };
+
+        private void ExportInternal(string path)
+        {
+            // Unlike the other engines, nothing is caught here, so a SiemensException reaches the
+            // caller instead of the error display.
+            KepwareConfiguration.Create(ProjectManager.DataBlocks, path, ProjectManager as Renvarel.Siemens.Portal.Plc.PortalPlc);
+        }
+    }    
+
+    public class WinCCPortalExportEngine : ExportEngineBase
+    {
+        public WinCCPortalExportEngine(IProjectManager projectManager, IErrorHandler errorHandler) : base(projectManager, errorHandler)
+        {
+        }
+
+        public override void Export(string path)
+        {
+            // The single-argument overload always exports variables for V15; use the
+            // three-argument overload for another type or version.
+            ExportInternal(path, Renvarel.Siemens.Common.Export.Base.WinccExportType.Variable, Renvarel.Siemens.Portal.TiaPortalVersion.V15);
+        }
+
+        public void Export(string path, Renvarel.Siemens.Common.Export.Base.WinccExportType exportType, Renvarel.Siemens.Portal.TiaPortalVersion portalVersion)
+        {
+            ExportInternal(path, exportType, portalVersion);
+        }
+
+        private void ExportInternal(string path, Renvarel.Siemens.Common.Export.Base.WinccExportType exportType, Renvarel.Siemens.Portal.TiaPortalVersion portalVersion)
+        {
+            try
+            {
+                // A project manager that is not a PortalPlc is passed as null.
+                WinccConfiguration.Create(ProjectManager.DataBlocks, path, ProjectManager as Renvarel.Siemens.Portal.Plc.PortalPlc, exportType, portalVersion);
+            }
+            catch (Renvarel.Siemens.Common.Base.SiemensException e)
+            {
+                ErrorHandler.DisplayError(e, null);
+            }
+        }
+    }
+}

@@ -396,9 +396,9 @@ namespace Renvarel.Wpf.Collections
             _baseDictionary[key] = value;
             lock (_observableValuesLock)
             {
-                // This adds the new value even when it is already present, so the list can hold
-                // duplicates after replacements.
-                ObservableValues.Add(value);
+                // The new value is added only when absent, so each value is held once, as in AddItem.
+                if (!ObservableValues.Contains(value))
+                    ObservableValues.Add(value);
                 if (!_baseDictionary.ContainsValue(oldItem.Value))
                     ObservableValues.Remove(oldItem.Value);
             }
@@ -406,14 +406,8 @@ namespace Renvarel.Wpf.Collections
         }
         protected void CopyItems(KeyValuePair<TKey, TValue>[] array, int arrayIndex)
         {
+            // Copying out changes nothing, so it raises nothing.
             ((ICollection<KeyValuePair<TKey, TValue>>)_baseDictionary).CopyTo(array, arrayIndex);
-            lock (_observableKeysLock)
-                ObservableKeys.CopyTo(array.Select(p => p.Key).ToArray(), arrayIndex);
-            lock (_observableValuesLock)
-            {
-                ObservableValues.CopyTo(array.Select(p => p.Value).ToArray(), arrayIndex);
-            }
-            this.FireCollectionChanged(NotifyCollectionChangedAction.Add, new List<KeyValuePair<TKey, TValue>>(array));
         }
         /// <summary>
         /// Every change also announces the ObservableKeys and ObservableValues properties so

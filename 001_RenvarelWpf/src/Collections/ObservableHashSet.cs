@@ -106,9 +106,8 @@ namespace Renvarel.Wpf.Collections
         ///</param>
         public void ExceptWith(IEnumerable<T> other)
         {
-            // The intersection is lazy; it is evaluated for MoveNext before the set changes and
-            // again by event handlers afterwards.
-            IEnumerable<T> intersection = BaseHashSet.Intersect(other);
+            // The removed items are taken before the set changes.
+            IEnumerable<T> intersection = BaseHashSet.Intersect(other).ToList();
             // An event is raised only when at least one element would be removed.
             if (intersection.GetEnumerator().MoveNext())
             {
@@ -136,9 +135,8 @@ namespace Renvarel.Wpf.Collections
         /// <param name="other">The collection to compare to the current set.</param>
         public void IntersectWith(IEnumerable<T> other)
         {
-            // Except is lazy, so handlers that enumerate the event items evaluate it against the
-            // already changed set.
-            IEnumerable<T> except = BaseHashSet.Except(other);
+            // The removed items are taken before the set changes.
+            IEnumerable<T> except = BaseHashSet.Except(other).ToList();
             if (except.GetEnumerator().MoveNext())
             {
                 BaseHashSet.IntersectWith(other);
@@ -237,10 +235,8 @@ namespace Renvarel.Wpf.Collections
         {
             // Both differences are computed before changing the set; elements only in other are
             // added and shared ones are removed.
-            IEnumerable<T> uioni = other.Except(BaseHashSet);
-            IEnumerable<T> us = BaseHashSet.Except(other);
-            // Each MoveNext test evaluates a lazy query against the set as it is before the
-            // change.
+            IEnumerable<T> uioni = other.Except(BaseHashSet).ToList();
+            IEnumerable<T> us = BaseHashSet.Intersect(other).ToList();
             bool uioni_Has = uioni.GetEnumerator().MoveNext();
             bool us_Has = us.GetEnumerator().MoveNext();
             if (uioni_Has || us_Has)
@@ -265,7 +261,7 @@ namespace Renvarel.Wpf.Collections
         /// </param>
         public void UnionWith(IEnumerable<T> other)
         {
-            IEnumerable<T> except = other.Except(BaseHashSet);
+            IEnumerable<T> except = other.Except(BaseHashSet).ToList();
             // No event is raised when other brings nothing new.
             if (except.GetEnumerator().MoveNext())
             {
@@ -301,15 +297,15 @@ namespace Renvarel.Wpf.Collections
         protected bool RemoveItem(T item)
         {
             var result = BaseHashSet.Remove(item);
-            // Raised even when the item was not in the set and result is false.
-            FireCollectionChanged(NotifyCollectionChangedAction.Remove, item);
+            // Removing an absent item raises nothing.
+            if (result)
+                FireCollectionChanged(NotifyCollectionChangedAction.Remove, item);
             return result;
         }
         protected int RemoveItemsWhere(System.Predicate<T> match)
         {
-            // This query is lazy and runs after RemoveWhere, so handlers enumerating it see only
-            // elements still matching in the changed set.
-            var removedItems = BaseHashSet.Where(i => match(i));
+            // The matching items are taken before RemoveWhere changes the set.
+            var removedItems = BaseHashSet.Where(i => match(i)).ToList();
             var result = BaseHashSet.RemoveWhere(match);
             this.FireCollectionChanged(NotifyCollectionChangedAction.Remove, removedItems);
             return result;

@@ -111,12 +111,11 @@ namespace Renvarel.Collections
             if (amount <= 0)
                 throw new ArgumentOutOfRangeException(nameof(amount));
 
-            // Returns null when empty; otherwise the array is always amount long, with zero bytes
-            // past the available data.
+            // Returns null when empty; otherwise the bytes read, at most amount and at most Count.
             if (this.Count == 0)
                 return null;
 
-            byte[] returnArray = new byte[amount];
+            byte[] returnArray = new byte[Math.Min(amount, this.Count)];
             CopyFromBuffer(returnArray, amount, true);
             return returnArray;
         }
@@ -167,9 +166,8 @@ namespace Renvarel.Collections
 		{
 			get
 			{
-				// Bounded only by the array length, not by Count, so indices past the data return
-				// stale bytes.
-				if (index >= Buffer.Length)
+				// Bounded by Count, so no index reaches bytes that were read or never written.
+				if (index >= Count)
 					throw new ArgumentOutOfRangeException();
 				
 				return Buffer[(_startIndex + index) % Size];

@@ -82,8 +82,8 @@ namespace Renvarel.Collections
 
 		public void Clear()
 		{
-			// Only resets counters; the array keeps its old items, which GetEnumerator and CopyTo
-			// still expose.
+			// Only resets counters; the array keeps its old items, but with Count 0 GetEnumerator
+			// and CopyTo give none of them.
 			this.Count = 0;
 			this._index = 0;
 		}
@@ -100,12 +100,20 @@ namespace Renvarel.Collections
 		}
 
         /// <summary>
-        /// Copies the whole backing array in storage order, ignoring Count and stack order.
+        /// Copies the Count items held, top first, as GetEnumerator gives them.
         /// </summary>
-        void ICollection<T>.CopyTo(T[] array, int arrayIndex) => this._stack.CopyTo(array, arrayIndex);
+        void ICollection<T>.CopyTo(T[] array, int arrayIndex)
+        {
+            foreach (T item in this)
+                array[arrayIndex++] = item;
+        }
 
-        // Defers to the linear array enumerator.
-        public IEnumerator<T> GetEnumerator() => ((IEnumerable<T>)this._stack).GetEnumerator();
+        // Walks the Count items held from the top down, as Contains does.
+        public IEnumerator<T> GetEnumerator()
+        {
+            for (int i = 0; i < Count; i++)
+                yield return this._stack[(this._capacity + this._index - i - 1) % this._capacity];
+        }
 
         IEnumerator IEnumerable.GetEnumerator() => GetEnumerator();
 

@@ -54,20 +54,21 @@ namespace Renvarel.Concurrent
         {
             cancellationToken?.ThrowIfCancellationRequested();
 
-            // Checked outside the lock, so a Set that runs between this check and the Add below
-            // can leave this waiter queued until the next Set.
-            if (IsSet)
-                return Task.FromResult(Result);
-            
-            var newTask = new TaskCompletionSource<T>(TaskCreationOptions.RunContinuationsAsynchronously);
-            
-            if (cancellationToken != null)
-                cancellationToken.Value.Register(() => RemoveWaiter(newTask));
-
+            // Checked and queued under the lock, so a Set cannot slip in between and leave this
+            // waiter queued until the next Set.
             lock (WaitQueueLock)
-                WaitQueue.Add(newTask);
+            {
+                if (IsSet)
+                    return Task.FromResult(Result);
 
-            return newTask.Task;
+                var newTask = new TaskCompletionSource<T>(TaskCreationOptions.RunContinuationsAsynchronously);
+
+                if (cancellationToken != null)
+                    cancellationToken.Value.Register(() => RemoveWaiter(newTask));
+
+                WaitQueue.Add(newTask);
+                return newTask.Task;
+            }
         }
     }
 }

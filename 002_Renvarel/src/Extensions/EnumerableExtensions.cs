@@ -98,8 +98,8 @@ namespace Renvarel.Extensions
 		}
 
 		/// <summary>
-		/// Counts only items that match the predicate, but the collection shortcut below compares
-		/// the total Count and skips the predicate.
+		/// Counts only items that match the predicate, so every source is enumerated, collections
+		/// included.
 		/// </summary>
 		public static bool CountTo<T>(this IEnumerable<T> source, Func<T, bool> predicate, int quantity)
 		{
@@ -110,13 +110,6 @@ namespace Renvarel.Extensions
 
 			if (quantity == 0)
 				return true;  // Edge case: count from "no items" must always return true.
-			
-			// Avoid enumerating over an ICollection or ICollection<T>, since these have a cached value for
-			// the count of items.  If one of these is the backing of the enumerable, use that instead.
-			if (source is ICollection<T> genericCollection)
-				return genericCollection.Count >= quantity;
-			else if (source is ICollection collection)
-				return collection.Count >= quantity;
 
             int i = 0;
             foreach (T item in source)

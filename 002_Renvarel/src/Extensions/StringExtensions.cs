@@ -54,9 +54,11 @@ namespace Renvarel.Extensions
 				}
 
                 // If there are two uppercase characters after each other, the first should not be uppercase (IDHash to IdHash).
-				if (i > 0 && char.IsLetter(sBuilder[i - 1]) && char.IsUpper(c))
+				// A capital followed by a lowercase letter begins a new word and keeps its case.
+				if (i > 0 && char.IsLetter(sBuilder[i - 1]) && char.IsUpper(c)
+					&& !(i < sBuilder.Length - 1 && char.IsLower(sBuilder[i + 1])))
 				{
-					// Lowercases any capital that follows a letter, e.g. "IDHash" becomes
+					// Lowercases a capital that follows a letter, e.g. the D of "IDHash", giving
 					// "IdHash".
 					sBuilder[i] = char.ToLowerInvariant(c);
 					continue;

@@ -268,11 +268,16 @@ namespace Renvarel.IO
             var headerLength = 0;
             var items = new List<T>();
 
-            // The whole input is read into memory and split on Environment.NewLine with empty
-            // entries removed. Blank lines therefore do not count toward lineNumber here, unlike
-            // in Parse.
+            // The whole input is read into memory, then split with ReadLine as Parse does, so line
+            // ends and blank lines count toward lineNumber the same way.
             var asyncLines = await textReader.ReadToEndAsync().ConfigureAwait(false);
-            var lines = asyncLines.Split(new[] { Environment.NewLine }, StringSplitOptions.RemoveEmptyEntries);
+            var lines = new List<string>();
+            using (var lineReader = new StringReader(asyncLines))
+            {
+                string line;
+                while ((line = lineReader.ReadLine()) != null)
+                    lines.Add(line);
+            }
 
             dataStartLine = settings?.DataStartRow ?? 0;
 
@@ -514,7 +519,9 @@ namespace Renvarel.IO
                     duplicateCount = duplicateHeaders[header];
                 }
 
-                if (properties.TryGetValue((name: header, duplicateOrder: duplicateCount), out var value))
+                // A column already mapped by ColumnNumber keeps that mapping.
+                if (!_headerMap.ContainsKey(currentHeaderLength)
+                    && properties.TryGetValue((name: header, duplicateOrder: duplicateCount), out var value))
                 {
                     _headerMap.Add(currentHeaderLength, value);
                 }

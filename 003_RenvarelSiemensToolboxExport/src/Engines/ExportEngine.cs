@@ -66,9 +66,14 @@ namespace Renvarel.SiemensToolbox.Export.Engines
 
         private void ExportInternal(string path)
         {
-            // Unlike the other engines, nothing is caught here, so a SiemensException reaches the
-            // caller instead of the error display.
-            KepwareConfiguration.Create(ProjectManager.DataBlocks, path, ProjectManager as Renvarel.Siemens.Portal.Plc.PortalPlc);
+            try
+            {
+                KepwareConfiguration.Create(ProjectManager.DataBlocks, path, ProjectManager as Renvarel.Siemens.Portal.Plc.PortalPlc, ColumnHeaders);
+            }
+            catch (Renvarel.Siemens.Common.Base.SiemensException e)
+            {
+                ErrorHandler.DisplayError(e, null);
+            }
         }
     }    
 

@@ -1,0 +1,7 @@
+namespace Renvarel.Siemens.Common.Export.Base
+{
+    public enum WinccExportType
+    {
+        Variable
+    }
+}

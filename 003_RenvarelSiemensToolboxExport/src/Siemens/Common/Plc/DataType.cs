@@ -1,0 +1,14 @@
+namespace Renvarel.Siemens.Common.Plc
+{
+    public enum DataType
+    {
+        Bool,
+        Byte,
+        Int,
+        Word,
+        DInt,
+        DWord,
+        Real,
+        Struct
+    }
+}

@@ -1,0 +1,7 @@
+namespace Renvarel.Siemens.Portal
+{
+    public enum TiaPortalVersion
+    {
+        V15
+    }
+}

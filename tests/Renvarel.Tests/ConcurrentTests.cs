@@ -1,4 +1,6 @@
 using System;
+using System.Linq;
+using System.Runtime.CompilerServices;
 using System.Threading;
 using System.Threading.Tasks;
 using Renvarel.Concurrent;
@@ -56,6 +58,35 @@ namespace Renvarel.Tests
                 await Assert.ThrowsAnyAsync<OperationCanceledException>(() => auto);
                 await Assert.ThrowsAnyAsync<OperationCanceledException>(() => manual);
             }
+        }
+
+        [Fact]
+        public async Task EndedWaitsLetGoOfALongLivedToken()
+        {
+            using (var cancellation = new CancellationTokenSource())
+            {
+                var waits = EndedWaits(cancellation.Token);
+                for (var i = 0; i < 100 && waits.Any(w => w.IsAlive); i++)
+                {
+                    await Task.Delay(10);
+                    GC.Collect();
+                    GC.WaitForPendingFinalizers();
+                }
+
+                Assert.DoesNotContain(waits, w => w.IsAlive);
+            }
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        private static WeakReference[] EndedWaits(CancellationToken token)
+        {
+            var auto = new AsyncAutoResetEvent<int>();
+            var manual = new AsyncManualResetEvent<int>();
+            var waits = new[] { auto.WaitAsync(token), manual.WaitAsync(token) };
+            auto.Set(1);
+            manual.Set(1);
+            Task.WaitAll(waits);
+            return waits.Select(w => new WeakReference(w)).ToArray();
         }
     }
 }

@@ -15,6 +15,25 @@ namespace Renvarel.Tests
             public Optional<string> Name { get; set; }
         }
 
+        public class Reading
+        {
+            public Optional<DayOfWeek> Day { get; set; }
+            public Optional<int?> Spare { get; set; }
+            public Optional<int[]> Values { get; set; }
+            public Optional<string> Unit { get; set; }
+        }
+
+        [Fact]
+        public void JsonReadsEnumsNullablesAndArraysIntoOptionals()
+        {
+            var reading = JsonConvert.DeserializeObject<Reading>("{\"Day\":1,\"Spare\":4,\"Values\":[5,6],\"Unit\":\"rpm\"}");
+
+            Assert.Equal(DayOfWeek.Monday, reading.Day.Value);
+            Assert.Equal(4, reading.Spare.Value);
+            Assert.Equal(new[] { 5, 6 }, reading.Values.Value);
+            Assert.Equal("rpm", reading.Unit.Value);
+        }
+
         [Fact]
         public void ConstructedIsCleanAssignedIsDirty()
         {

@@ -34,6 +34,7 @@ namespace Renvarel.Tests
             d.Add(new KeyValuePair<string, int>("c", 3));
             Assert.Equal(new[] { 2, 3 }, d.ObservableValues);
             Assert.Throws<System.ArgumentException>(() => d.Add("a", 9));
+            Assert.False(d.Remove(new KeyValuePair<string, int>("c", 9)));
 
             Assert.True(d.Remove("b"));
             Assert.False(d.Remove("missing"));
@@ -69,6 +70,16 @@ namespace Renvarel.Tests
         }
 
         [Fact]
+        public void ObservableDictionaryLetsAHandlersErrorThroughOnceTheEntryIsRemoved()
+        {
+            var d = new ObservableDictionary<string, int> { { "pump", 1 } };
+            d.CollectionChanged += (s, e) => throw new System.InvalidOperationException("view failed");
+
+            Assert.Throws<System.InvalidOperationException>(() => d.Remove("pump"));
+            Assert.False(d.ContainsKey("pump"));
+        }
+
+        [Fact]
         public void ObservableHashSetRaisesTheItemsEachChangeTakes()
         {
             var set = new ObservableHashSet<int>(new[] { 1, 2, 3 });
@@ -84,6 +95,7 @@ namespace Renvarel.Tests
             set.IntersectWith(new[] { 2, 3 });
             set.SymmetricExceptWith(new[] { 3, 9 });
             Assert.Equal(1, set.RemoveWhere(x => x == 9));
+            Assert.Equal(0, set.RemoveWhere(x => x == 9));
             set.Clear();
 
             Assert.Equal(new[]

@@ -197,7 +197,8 @@ namespace Renvarel.Wpf.Collections
         ///</returns>
         public bool Remove(KeyValuePair<TKey, TValue> item)
         {
-            return RemoveItem(item.Key);
+            // The key is removed only when its value matches too.
+            return Contains(item) && RemoveItem(item.Key);
         }
         ///<summary>
         /// Removes all the elements that match the conditions defined by the specified predicate.
@@ -334,6 +335,7 @@ namespace Renvarel.Wpf.Collections
         }
         protected bool RemoveItem(TKey key)
         {
+            var result = false;
             try
             {
                 // A missing or null key throws here and the catch turns that into a false return,
@@ -342,7 +344,7 @@ namespace Renvarel.Wpf.Collections
                 // The index is read before removal so the Remove event can report the position the
                 // key had, e.g. removing the second key added reports index 1.
                 var indexOf = _indexedKeys.IndexOf(key);
-                var result = _baseDictionary.Remove(key);
+                result = _baseDictionary.Remove(key);
                 lock (_indexedKeysLock)
                 {
                     _indexedKeys.RemoveAt(indexOf);
@@ -361,7 +363,8 @@ namespace Renvarel.Wpf.Collections
                 FireCollectionChanged(NotifyCollectionChangedAction.Remove, item, indexOf);
                 return result;
             }
-            catch
+            // Once the entry is removed, an error from a handler reaches the caller.
+            catch when (!result)
             {
                 return false;
             }
@@ -371,7 +374,7 @@ namespace Renvarel.Wpf.Collections
             if (key == null)
                 throw new ArgumentNullException("key");
             if (_baseDictionary.ContainsKey(key))
-                throw new ArgumentException("Attempt to add duplicate key or value.  Value: " + value.ToString() + ", Key: " + key.ToString());
+                throw new ArgumentException("Attempt to add duplicate key or value.  Value: " + value?.ToString() + ", Key: " + key.ToString());
             _baseDictionary.Add(key, value);
             lock (_indexedKeysLock)
             {

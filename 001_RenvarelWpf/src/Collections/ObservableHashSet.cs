@@ -307,7 +307,9 @@ namespace Renvarel.Wpf.Collections
             // The matching items are taken before RemoveWhere changes the set.
             var removedItems = BaseHashSet.Where(i => match(i)).ToList();
             var result = BaseHashSet.RemoveWhere(match);
-            this.FireCollectionChanged(NotifyCollectionChangedAction.Remove, removedItems);
+            // Raised only when something matched, as RemoveItem does.
+            if (result > 0)
+                this.FireCollectionChanged(NotifyCollectionChangedAction.Remove, removedItems);
             return result;
         }
         protected void ClearItems()

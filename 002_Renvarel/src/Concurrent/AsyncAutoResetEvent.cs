@@ -75,12 +75,16 @@ namespace Renvarel.Concurrent
                     // Create a new task, order it to execute before next continuation starting.
                     var newTask = new TaskCompletionSource<T>(TaskCreationOptions.RunContinuationsAsynchronously);
                     
-                    // The registration is not disposed, so the callback may still run after the
-                    // task completes; TrySetCanceled then has no effect.
-                    if (cancellationToken != null)
-                        cancellationToken.Value.Register(() => RemoveWaiter(newTask));  // Cancel handler.
-                    
                     WaitQueue.Add(newTask);  // Add to the event queue.
+
+                    // Registered after queuing, so a token cancelled in between still removes the
+                    // waiter; the registration is released once the wait ends.
+                    if (cancellationToken != null)
+                    {
+                        var registration = cancellationToken.Value.Register(() => RemoveWaiter(newTask));  // Cancel handler.
+                        newTask.Task.ContinueWith(_ => registration.Dispose(), TaskScheduler.Default);
+                    }
+
                     return newTask.Task;  // Return task.
                 }
             }

@@ -63,10 +63,15 @@ namespace Renvarel.Concurrent
 
                 var newTask = new TaskCompletionSource<T>(TaskCreationOptions.RunContinuationsAsynchronously);
 
-                if (cancellationToken != null)
-                    cancellationToken.Value.Register(() => RemoveWaiter(newTask));
-
+                // Queued before the registration, so a token cancelled in between still removes it;
+                // the registration is released once the wait ends.
                 WaitQueue.Add(newTask);
+                if (cancellationToken != null)
+                {
+                    var registration = cancellationToken.Value.Register(() => RemoveWaiter(newTask));
+                    newTask.Task.ContinueWith(_ => registration.Dispose(), TaskScheduler.Default);
+                }
+
                 return newTask.Task;
             }
         }

@@ -109,11 +109,13 @@ namespace Renvarel.Data
 				else
                     value = default(Guid);
 			}
-            else if (value != null && value.GetType() != optionalValueType)
+            else if ((value != null && value.GetType() != optionalValueType)
+                || reader.TokenType == JsonToken.StartObject || reader.TokenType == JsonToken.StartArray)
             {
                 // Converts JSON primitives to the target type, e.g. Json.NET reads integers as
-                // long, which become int for Optional<int>.
-                value = Convert.ChangeType(reader.Value, optionalValueType);
+                // long, which become int for Optional<int>, an enum or a nullable; an object or
+                // array is read whole.
+                value = serializer.Deserialize(reader, optionalValueType);
             }
 
             // Values read from JSON are always marked dirty.

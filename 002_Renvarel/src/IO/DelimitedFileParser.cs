@@ -73,8 +73,9 @@ namespace Renvarel.IO
             }
 
             // The reader opened here belongs to the parser and is closed when enumeration finishes
-            // or on Dispose.
-            return Parse<T>(new StreamReader(filePath), settings);
+            // or on Dispose, even when enumeration never starts.
+            _dataStream = new StreamReader(filePath);
+            return Parse<T>(_dataStream, settings);
         }
 
         /// <summary>
@@ -195,8 +196,15 @@ namespace Renvarel.IO
         public List<T> ParseAll<T>(string filePath, DelimitedFileSettings settings = null)
         {
             // Reads the lazy Parse to the end, so the whole file is read and closed before this
-            // returns.
-            return new List<T>(Parse<T>(filePath, settings));
+            // returns, also when a row fails to convert.
+            try
+            {
+                return new List<T>(Parse<T>(filePath, settings));
+            }
+            finally
+            {
+                _dataStream?.Dispose();
+            }
         }
 
         /// <summary>
@@ -232,7 +240,8 @@ namespace Renvarel.IO
         /// <returns>each row as a typed <see cref="T"/> object as <see cref="List{T}"/></returns>
         public async Task<List<T>> ParseAllAsync<T>(string filePath, DelimitedFileSettings settings = null)
         {
-            return await ParseAllAsync<T>(new StreamReader(filePath), settings).ConfigureAwait(false);
+            using (var reader = new StreamReader(filePath))
+                return await ParseAllAsync<T>(reader, settings).ConfigureAwait(false);
         }
 
         /// <summary>

@@ -36,10 +36,13 @@ namespace Renvarel.Logging
         [Obsolete]
         public static void Initialize()
         {
+            // The folder may not exist yet, so it is not passed where it could be taken as a version.
             Initialize(System.IO.Path.Combine(
                     Environment.GetFolderPath(Environment.SpecialFolder.CommonDocuments), // C:\users\public\documents
                     "RENVAREL",
-                    "Logs"));
+                    "Logs"),
+                Assembly.GetEntryAssembly()?.GetName()?.Version?.ToString() ??
+                Assembly.GetExecutingAssembly()?.GetName()?.Version?.ToString());
         }
 
         /// <summary>

@@ -235,17 +235,17 @@ namespace Renvarel.Wpf.Collections
         {
             // Both differences are computed before changing the set; elements only in other are
             // added and shared ones are removed.
-            IEnumerable<T> uioni = other.Except(BaseHashSet).ToList();
-            IEnumerable<T> us = BaseHashSet.Intersect(other).ToList();
-            bool uioni_Has = uioni.GetEnumerator().MoveNext();
-            bool us_Has = us.GetEnumerator().MoveNext();
-            if (uioni_Has || us_Has)
+            IEnumerable<T> added = other.Except(BaseHashSet).ToList();
+            IEnumerable<T> removed = BaseHashSet.Intersect(other).ToList();
+            bool hasAdded = added.GetEnumerator().MoveNext();
+            bool hasRemoved = removed.GetEnumerator().MoveNext();
+            if (hasAdded || hasRemoved)
             {
                 BaseHashSet.SymmetricExceptWith(other);
-                if (us_Has)
-                    this.FireCollectionChanged(NotifyCollectionChangedAction.Remove, us);
-                if (uioni_Has)
-                    this.FireCollectionChanged(NotifyCollectionChangedAction.Add, uioni);
+                if (hasRemoved)
+                    this.FireCollectionChanged(NotifyCollectionChangedAction.Remove, removed);
+                if (hasAdded)
+                    this.FireCollectionChanged(NotifyCollectionChangedAction.Add, added);
             }
         }
         public void TrimExcess()

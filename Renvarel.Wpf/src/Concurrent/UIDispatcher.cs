@@ -66,10 +66,10 @@ namespace Renvarel.Wpf.Concurrent
         /// </summary>
         public static T BeginInvoke<T>(Func<T> action)
         {
-            var d = Application.Current.Dispatcher.BeginInvoke(action);
-            d.Wait();
-            if (d.Result is T)
-                return (T)d.Result;
+            var operation = Application.Current.Dispatcher.BeginInvoke(action);
+            operation.Wait();
+            if (operation.Result is T)
+                return (T)operation.Result;
             return default(T);
         }
         public static async Task<T> BeginInvokeAsync<T>(Func<T> action)

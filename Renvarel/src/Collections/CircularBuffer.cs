@@ -268,22 +268,22 @@ namespace Renvarel.Collections
 			
 			// Free space from the end index to the end of the array, or up to the byte before
 			// start when the data already wraps.
-			int remainingColumns;
+			int remainingLength;
 			
             if (_endIndex >= _startIndex)
-				remainingColumns = this.Size - _endIndex;
+				remainingLength = this.Size - _endIndex;
 			else
-				remainingColumns = _startIndex - _endIndex - 1;
+				remainingLength = _startIndex - _endIndex - 1;
 			
-			int copyLength = Math.Min(remainingColumns, sourceArray.Length);
+			int copyLength = Math.Min(remainingLength, sourceArray.Length);
 			Array.Copy(sourceArray, 0, Buffer, _endIndex, copyLength);
 			_endIndex += copyLength;
 			
-            if (sourceArray.Length > remainingColumns)
+            if (sourceArray.Length > remainingLength)
             {
                 // Any remainder wraps to the start of the array.
-                Array.Copy(sourceArray, remainingColumns, Buffer, 0, sourceArray.Length - remainingColumns);
-                this._endIndex = sourceArray.Length - remainingColumns;
+                Array.Copy(sourceArray, remainingLength, Buffer, 0, sourceArray.Length - remainingLength);
+                this._endIndex = sourceArray.Length - remainingLength;
             }
 
 			// End index is kept below Size so it stays a valid write position.

@@ -102,10 +102,10 @@ namespace Renvarel.Data
             Type optionalValueType = objectType.GetGenericArguments()?.FirstOrDefault();  // The type of the optional's value.
 
             // A string that does not parse as a Guid becomes Guid.Empty instead of failing.
-            if (optionalValueType == typeof(Guid) && reader.Value is string thisValueStr)
+            if (optionalValueType == typeof(Guid) && reader.Value is string valueText)
 			{
-				if (Guid.TryParse(thisValueStr, out Guid thisValueGuid))
-                    value = thisValueGuid;
+				if (Guid.TryParse(valueText, out Guid guid))
+                    value = guid;
 				else
                     value = default(Guid);
 			}

@@ -22,7 +22,7 @@ namespace Renvarel.Extensions
 				while (enumerator.MoveNext())
 				{
 					// Return an enumerable that uses the enumerator from the top-level extension.
-					var subEnumerable = takeFrom(enumerator, size);
+					var subEnumerable = TakeFrom(enumerator, size);
 					// Yielding before the batch is consumed means the next MoveNext here advances
 					// past items the previous batch never read.
 					yield return subEnumerable;
@@ -124,7 +124,7 @@ namespace Renvarel.Extensions
 		
 		// Wrapper around IEnumerator for the root extension method for batching.  Reduces the number of enumerator instances setting
 		// by one and makes use of yield syntax.
-		private static IEnumerable<T> takeFrom<T>(IEnumerator<T> enumerator, int size)
+		private static IEnumerable<T> TakeFrom<T>(IEnumerator<T> enumerator, int size)
 		{
 			// The caller has already moved to this element, so it is yielded before any further
 			// MoveNext.

@@ -279,9 +279,9 @@ namespace Renvarel.IO
 
             // The whole input is read into memory, then split with ReadLine as Parse does, so line
             // ends and blank lines count toward lineNumber the same way.
-            var asyncLines = await textReader.ReadToEndAsync().ConfigureAwait(false);
+            var content = await textReader.ReadToEndAsync().ConfigureAwait(false);
             var lines = new List<string>();
-            using (var lineReader = new StringReader(asyncLines))
+            using (var lineReader = new StringReader(content))
             {
                 string line;
                 while ((line = lineReader.ReadLine()) != null)

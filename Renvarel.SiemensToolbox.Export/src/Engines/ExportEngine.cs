@@ -1,4 +1,9 @@
+using System.Collections.Generic;
+using Renvarel.Siemens.Common.Base;
 using Renvarel.Siemens.Common.Export;
+using Renvarel.Siemens.Common.Export.Base;
+using Renvarel.Siemens.Portal;
+using Renvarel.Siemens.Portal.Plc;
 using Renvarel.SiemensToolbox.Base.Interfaces;
 using Renvarel.SiemensToolbox.Export.Base;
 
@@ -21,9 +26,9 @@ namespace Renvarel.SiemensToolbox.Export.Engines
             {
                 // The project manager is cast with "as", so a manager that is not a PortalPlc
                 // passes null here rather than throwing.
-                AlarmWorxConfiguration.Create(ProjectManager.DataBlocks, path, ProjectManager.OpcServerPath, ProjectManager as Renvarel.Siemens.Portal.Plc.PortalPlc);
+                AlarmWorxConfiguration.Create(ProjectManager.DataBlocks, path, ProjectManager.OpcServerPath, ProjectManager as PortalPlc);
             }
-            catch (Renvarel.Siemens.Common.Base.SiemensException e)
+            catch (SiemensException e)
             {
                 ErrorHandler.DisplayError(e, null);
             }
@@ -44,7 +49,7 @@ namespace Renvarel.SiemensToolbox.Export.Engines
         /// <summary>
         /// Sixteen column names, kept in this order as one header row.
         /// </summary>
-        private System.Collections.Generic.IEnumerable<string> ColumnHeaders = new System.Collections.Generic.List<string>
+        private IEnumerable<string> ColumnHeaders = new List<string>
         {
             "Tag Name",
             "Address",
@@ -68,9 +73,9 @@ namespace Renvarel.SiemensToolbox.Export.Engines
         {
             try
             {
-                KepwareConfiguration.Create(ProjectManager.DataBlocks, path, ProjectManager as Renvarel.Siemens.Portal.Plc.PortalPlc, ColumnHeaders);
+                KepwareConfiguration.Create(ProjectManager.DataBlocks, path, ProjectManager as PortalPlc, ColumnHeaders);
             }
-            catch (Renvarel.Siemens.Common.Base.SiemensException e)
+            catch (SiemensException e)
             {
                 ErrorHandler.DisplayError(e, null);
             }
@@ -87,22 +92,22 @@ namespace Renvarel.SiemensToolbox.Export.Engines
         {
             // The single-argument overload always exports variables for V15; use the
             // three-argument overload for another type or version.
-            ExportInternal(path, Renvarel.Siemens.Common.Export.Base.WinccExportType.Variable, Renvarel.Siemens.Portal.TiaPortalVersion.V15);
+            ExportInternal(path, WinccExportType.Variable, TiaPortalVersion.V15);
         }
 
-        public void Export(string path, Renvarel.Siemens.Common.Export.Base.WinccExportType exportType, Renvarel.Siemens.Portal.TiaPortalVersion portalVersion)
+        public void Export(string path, WinccExportType exportType, TiaPortalVersion portalVersion)
         {
             ExportInternal(path, exportType, portalVersion);
         }
 
-        private void ExportInternal(string path, Renvarel.Siemens.Common.Export.Base.WinccExportType exportType, Renvarel.Siemens.Portal.TiaPortalVersion portalVersion)
+        private void ExportInternal(string path, WinccExportType exportType, TiaPortalVersion portalVersion)
         {
             try
             {
                 // A project manager that is not a PortalPlc is passed as null.
-                WinccConfiguration.Create(ProjectManager.DataBlocks, path, ProjectManager as Renvarel.Siemens.Portal.Plc.PortalPlc, exportType, portalVersion);
+                WinccConfiguration.Create(ProjectManager.DataBlocks, path, ProjectManager as PortalPlc, exportType, portalVersion);
             }
-            catch (Renvarel.Siemens.Common.Base.SiemensException e)
+            catch (SiemensException e)
             {
                 ErrorHandler.DisplayError(e, null);
             }

@@ -22,10 +22,9 @@ namespace Renvarel.Extensions
 				while (enumerator.MoveNext())
 				{
 					// Return an enumerable that uses the enumerator from the top-level extension.
-					var subEnumerable = TakeFrom(enumerator, size);
 					// Yielding before the batch is consumed means the next MoveNext here advances
 					// past items the previous batch never read.
-					yield return subEnumerable;
+					yield return TakeFrom(enumerator, size);
 				}
 			}
 		}

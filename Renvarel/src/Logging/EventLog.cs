@@ -37,7 +37,7 @@ namespace Renvarel.Logging
         public static void Initialize()
         {
             // The folder may not exist yet, so it is not passed where it could be taken as a version.
-            Initialize(System.IO.Path.Combine(
+            Initialize(Path.Combine(
                     Environment.GetFolderPath(Environment.SpecialFolder.CommonDocuments), // C:\users\public\documents
                     "RENVAREL",
                     "Logs"),
@@ -66,7 +66,7 @@ namespace Renvarel.Logging
             }
 
             // Application version only
-            Initialize(System.IO.Path.Combine(
+            Initialize(Path.Combine(
                     Environment.GetFolderPath(Environment.SpecialFolder.CommonDocuments), // C:\users\public\documents
                     "RENVAREL",
                     "Logs"),
@@ -117,7 +117,7 @@ namespace Renvarel.Logging
 
             // Both targets are async, so file writes and listener callbacks run off the calling
             // thread and may happen after the log call returns.
-            var asyncFileWrapper = new AsyncTargetWrapper((Target)fileTarget);
+            var asyncFileWrapper = new AsyncTargetWrapper(fileTarget);
             var asyncCallbackWrapper = new AsyncTargetWrapper(_observableTarget);
 
             config.AddTarget("TraceEventLog", asyncFileWrapper);
@@ -140,7 +140,7 @@ namespace Renvarel.Logging
         {
             // This replaces the whole NLog configuration for the process, dropping any targets and
             // rules that were set elsewhere.
-            NLog.LogManager.Configuration = config;
+            LogManager.Configuration = config;
         }
 
         /// <summary>
